@@ -110,6 +110,8 @@ public class GoogleManager : MonoBehaviour
             }
 
             InitLocalPushNotifications();
+            UM_NotificationController.OnNotificationIdLoaded += OnNotificationIdLoaded;
+            SA_Singleton<UM_NotificationController>.Instance.LoadLaunchNotificationId();
         }
 
         LoginFinished += PlaceHolderAction;
@@ -605,7 +607,7 @@ public class GoogleManager : MonoBehaviour
         {
             _tokens += token + "\n";
         }
-        
+        AndroidDialog.Create("Google accounts", _tokens).ActionComplete += SighDialogComplete;
     }
 
     void SighDialogComplete(AndroidDialogResult res)
@@ -624,7 +626,7 @@ public class GoogleManager : MonoBehaviour
     void ActionOAuthTokenLoaded(string token)
     {
         Util.Log("Token: " + (string.IsNullOrEmpty(token) ? "none" : "loaded"));
-        LoginFinished.Invoke();
+        SendRequest();
 
     }
 

@@ -218,7 +218,7 @@ public class JSONLevelCreator : MonoBehaviour
 
         // Overwrites Level.json under Assets/Resources so Resources.Load("Level") finds it; the
         // path depends on the editor's working directory being the project root.
-        System.IO.StreamWriter sw = new System.IO.StreamWriter(Environment.CurrentDirectory + @"/Assets/Resources/\Level.json");
+        System.IO.StreamWriter sw = new System.IO.StreamWriter(Environment.CurrentDirectory + @"/Assets/Resources/Level.json");
         sw.WriteLine(rootObject.ToString());
         sw.Close();
         Util.Log(" !!! JSON CREATED !!!");

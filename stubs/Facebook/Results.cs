@@ -1,0 +1,132 @@
+// Stand-in for the Facebook SDK's result types (Facebook.Unity): the delegates, the enums and the
+// result interfaces that the callbacks get. One result class carries every kind of answer; its
+// ResultDictionary is its raw JSON text parsed into Dictionary<string, object> and List<object>.
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+
+    public delegate void HideUnityDelegate(bool isUnityShown);
+
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+    public enum HttpMethod
+    {
+        GET,
+        POST,
+        DELETE
+    }
+
+    public enum ShareDialogMode
+    {
+        AUTOMATIC,
+        NATIVE,
+        WEB,
+        FEED
+    }
+
+    public interface IResult
+    {
+        string Error { get; }
+        IDictionary<string, object> ResultDictionary { get; }
+        string RawResult { get; }
+        bool Cancelled { get; }
+    }
+
+    public interface IGraphResult : IResult
+    {
+    }
+
+    public interface ILoginResult : IResult
+    {
+    }
+
+    public interface IShareResult : IResult
+    {
+    }
+
+    public interface IAppRequestResult : IResult
+    {
+        IEnumerable<string> To { get; }
+    }
+
+    public interface IAppLinkResult : IResult
+    {
+        string TargetUrl { get; }
+        IDictionary<string, object> Extras { get; }
+    }
+
+    class FBResult : IGraphResult, ILoginResult, IShareResult, IAppRequestResult, IAppLinkResult
+    {
+        public string Error { get; private set; }
+        public IDictionary<string, object> ResultDictionary { get; private set; }
+        public string RawResult { get; private set; }
+        public bool Cancelled { get; set; }
+        public IEnumerable<string> To { get; set; }
+        public string TargetUrl { get; set; }
+        public IDictionary<string, object> Extras { get; set; }
+
+        public FBResult(string rawResult)
+        {
+            RawResult = rawResult;
+            ResultDictionary = Parse(rawResult) as Dictionary<string, object> ?? new Dictionary<string, object>();
+        }
+
+        public static FBResult Failed(string error)
+        {
+            string raw = "{\"error\":{\"message\":" + JsonSerializer.Serialize(error) + ",\"type\":\"OAuthException\"}}";
+            return new FBResult(raw) { Error = error };
+        }
+
+        public override string ToString()
+        {
+            return RawResult;
+        }
+
+        /// <summary>JSON text to Dictionary/List/string/long/double/bool, as the SDK's own parser gives them.</summary>
+        public static object Parse(string json)
+        {
+            if (string.IsNullOrEmpty(json)) return null;
+            using (JsonDocument document = JsonDocument.Parse(json))
+            {
+                return ToObject(document.RootElement);
+            }
+        }
+
+        static object ToObject(JsonElement element)
+        {
+            switch (element.ValueKind)
+            {
+                case JsonValueKind.Object:
+                    var dictionary = new Dictionary<string, object>();
+                    foreach (JsonProperty property in element.EnumerateObject())
+                    {
+                        dictionary[property.Name] = ToObject(property.Value);
+                    }
+                    return dictionary;
+                case JsonValueKind.Array:
+                    var list = new List<object>();
+                    foreach (JsonElement item in element.EnumerateArray())
+                    {
+                        list.Add(ToObject(item));
+                    }
+                    return list;
+                case JsonValueKind.String:
+                    return element.GetString();
+                case JsonValueKind.Number:
+                    long whole;
+                    if (element.TryGetInt64(out whole)) return whole;
+                    return element.GetDouble();
+                case JsonValueKind.True:
+                    return true;
+                case JsonValueKind.False:
+                    return false;
+                default:
+                    return null;
+            }
+        }
+    }
+}
