@@ -71,7 +71,7 @@ public static class Commands
     static void Call(string path, string[] args)
     {
         var (target, member) = Find(path);
-        var method = (MethodInfo)member;
+        var method = member as MethodInfo ?? throw new ArgumentException(path + " is not a method");
         ParameterInfo[] parameters = method.GetParameters();
         object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
             : typeof(Delegate).IsAssignableFrom(p.ParameterType) ? Convert(null, p.ParameterType)

@@ -72,7 +72,7 @@ namespace Facebook.Unity
         public FBResult(string rawResult)
         {
             RawResult = rawResult;
-            ResultDictionary = Parse(rawResult) as Dictionary<string, object> ?? new Dictionary<string, object>();
+            ResultDictionary = Facebook.MiniJSON.Json.Deserialize(rawResult) as Dictionary<string, object> ?? new Dictionary<string, object>();
         }
 
         public static FBResult Failed(string error)
@@ -84,49 +84,6 @@ namespace Facebook.Unity
         public override string ToString()
         {
             return RawResult;
-        }
-
-        /// <summary>JSON text to Dictionary/List/string/long/double/bool, as the SDK's own parser gives them.</summary>
-        public static object Parse(string json)
-        {
-            if (string.IsNullOrEmpty(json)) return null;
-            using (JsonDocument document = JsonDocument.Parse(json))
-            {
-                return ToObject(document.RootElement);
-            }
-        }
-
-        static object ToObject(JsonElement element)
-        {
-            switch (element.ValueKind)
-            {
-                case JsonValueKind.Object:
-                    var dictionary = new Dictionary<string, object>();
-                    foreach (JsonProperty property in element.EnumerateObject())
-                    {
-                        dictionary[property.Name] = ToObject(property.Value);
-                    }
-                    return dictionary;
-                case JsonValueKind.Array:
-                    var list = new List<object>();
-                    foreach (JsonElement item in element.EnumerateArray())
-                    {
-                        list.Add(ToObject(item));
-                    }
-                    return list;
-                case JsonValueKind.String:
-                    return element.GetString();
-                case JsonValueKind.Number:
-                    long whole;
-                    if (element.TryGetInt64(out whole)) return whole;
-                    return element.GetDouble();
-                case JsonValueKind.True:
-                    return true;
-                case JsonValueKind.False:
-                    return false;
-                default:
-                    return null;
-            }
         }
     }
 }

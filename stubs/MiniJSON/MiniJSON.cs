@@ -14,7 +14,7 @@ namespace Facebook.MiniJSON
     {
         public static object Deserialize(string json)
         {
-            if (json == null) return null;
+            if (string.IsNullOrEmpty(json)) return null;
             using (JsonDocument document = JsonDocument.Parse(json))
             {
                 return Read(document.RootElement);

@@ -30,14 +30,7 @@ public class GC_Leaderboard
     public string ImageUrl;
 }
 
-public class AmazonProductTemplate
-{
-    public string Sku;
-    public string ProductType;
-    public string Title;
-    public string Description;
-    public string Price;
-}
+public class AmazonProductTemplate { }
 
 public class SA_AmazonReceipt
 {
@@ -216,17 +209,6 @@ public class SA_AmazonBillingManager : AMN_Singleton<SA_AmazonBillingManager>
     public void GetUserData()
     {
         OnGetUserDataReceived(new AMN_GetUserDataResponse { RequestId = NextRequestId(), Status = "SUCCESSFUL", UserId = UserId, Marketplace = "US" });
-    }
-
-    public void GetProductData()
-    {
-        availableItems = new Dictionary<string, AmazonProductTemplate>();
-        foreach (StubAccounts.StoreProduct p in StubAccounts.store.products)
-        {
-            availableItems["0" + p.id] = new AmazonProductTemplate { Sku = "0" + p.id, ProductType = "CONSUMABLE", Title = p.title, Description = p.description, Price = p.localizedPrice };
-        }
-        unavailableSkus = new List<string>();
-        OnGetProductDataReceived(new AMN_GetProductDataResponse { RequestId = NextRequestId(), Status = "SUCCESSFUL" });
     }
 
     public void GetProductUpdates()

@@ -259,8 +259,9 @@ public class JobTests : GameTest
         int coins = SaveManager.coinAmmount;
         UM_InAppPurchaseManager.PayNextPurchase();
         server.ValidateNextPurchase();
-        Do("GoogleManager.Purchase 499coinbundle", "wait 2");
+        Do("GoogleManager.Purchase 499coinbundle", "wait 2", "GoogleManager.ListProducts");
 
+        Assert.Contains("Id: 2999coinbundle", output.ToString());
         Assert.Equal("499", server.Purchases.Single().fields["AMMOUNT"]);
         Assert.Equal((coins + 5000).ToString(), Saved("coinAmmount"));
         Assert.Equal("", AnalyticsEvents.ProductPurchased);
