@@ -21,12 +21,6 @@ public class MovingObstacleLayerTEST : MovingLayer
     // Distance of this run.
     public float distance;
 
-    public override void Start()
-    {
-        base.Start();
-        sinceSpawn = spawnDistance;
-    }
-
     public override void SpawnElement(bool inMiddle)
     {
         _benchmarkIndex = 0;

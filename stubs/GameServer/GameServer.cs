@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -13,6 +14,7 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
+using System.Web;
 
 public class GameServer : IDisposable
 {
@@ -167,16 +169,10 @@ public class GameServer : IDisposable
     {
         var form = new Dictionary<string, string>();
         if (!request.HasEntityBody) return form;
-        string body;
         using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
         {
-            body = reader.ReadToEnd();
-        }
-        foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
-        {
-            int equals = pair.IndexOf('=');
-            string key = WebUtility.UrlDecode(equals < 0 ? pair : pair.Substring(0, equals));
-            form[key] = equals < 0 ? "" : WebUtility.UrlDecode(pair.Substring(equals + 1));
+            NameValueCollection fields = HttpUtility.ParseQueryString(reader.ReadToEnd());
+            foreach (string key in fields.AllKeys) form[key ?? ""] = fields[key];
         }
         return form;
     }
