@@ -2,6 +2,7 @@
 //   Object.Method [arguments]  calls the method on the named object's component, or on the object
 //                              itself (a button's click, e.g. CrashScreen.SetActive false);
 //   Object.field=value         sets a field (the physics' part, e.g. PlayerManager.isDead=true);
+//   Object.member              prints a field or property (e.g. SpeedCooldown.fillAmount);
 //   wait SECONDS               runs game time;
 //   screen                     prints the shown panels, texts and level objects.
 // Arguments are converted to the parameters' types: a GameObject by its name, a vector as x,y,
@@ -71,6 +72,8 @@ public static class Commands
     static void Call(string path, string[] args)
     {
         var (target, member) = Find(path);
+        if (member is FieldInfo field) { Console.WriteLine(path + " = " + field.GetValue(field.IsStatic ? null : target)); return; }
+        if (member is PropertyInfo property) { Console.WriteLine(path + " = " + property.GetValue(target)); return; }
         var method = member as MethodInfo ?? throw new ArgumentException(path + " is not a method");
         ParameterInfo[] parameters = method.GetParameters();
         object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)

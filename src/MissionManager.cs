@@ -36,6 +36,7 @@ public class MissionManager : MonoBehaviour
     public void LoadData()
     {
         collisions.Clear();
+        bundlesBought = 0;
 
         for (int i = 0; i < SaveManager.missionID.Length; i++)
         {

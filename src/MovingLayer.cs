@@ -5,7 +5,7 @@ using UnityEngine;
 /// A layer of elements scrolling to the left. While not paused it moves its active elements,
 /// spawns a new one each spawnDistance, and returns those that leave the screen to inactive.
 /// </summary>
-public class MovingLayer : MonoBehaviour
+public abstract class MovingLayer : MonoBehaviour
 {
     public Transform container;
     public bool generateInMiddle;
@@ -28,19 +28,7 @@ public class MovingLayer : MonoBehaviour
         sinceSpawn = 0f;
     }
 
-    public virtual void SpawnElement(bool inMiddle)
-    {
-        if (inactive.Count == 0)
-        {
-            return;
-        }
-
-        Transform t = inactive[0];
-        t.localPosition = new Vector3(inMiddle ? exitX / 2 : 0f, t.localPosition.y, 0f);
-        t.gameObject.SetActive(true);
-        inactive.Remove(t);
-        activeElements.Add(t);
-    }
+    public abstract void SpawnElement(bool inMiddle);
 
     public virtual void SetPauseState(bool newState)
     {

@@ -33,10 +33,7 @@ namespace Facebook.Unity
     public class FacebookPost
     {
         public string id;
-        public string link;
         public string title;
-        public string description;
-        public string pictureUrl;
         public Texture2D picture;
     }
 
@@ -166,23 +163,20 @@ namespace Facebook.Unity
             }
             else
             {
-                string postId = Post(contentURL == null ? null : contentURL.ToString(), contentTitle, contentDescription, photoURL == null ? null : photoURL.ToString(), null);
+                string postId = Post(contentTitle, contentDescription, null);
                 result = Answer(new JsonObject { ["id"] = postId, ["posted"] = true });
             }
             if (callback != null) callback(result);
         }
 
         /// <summary>Records a post on the account's feed and gives its id.</summary>
-        internal static string Post(string link, string title, string description, string pictureUrl, Texture2D picture)
+        internal static string Post(string title, string description, Texture2D picture)
         {
             postCount++;
             var post = new FacebookPost
             {
                 id = StubAccounts.facebook.userId + "_" + (900000000 + postCount),
-                link = link,
                 title = title,
-                description = description,
-                pictureUrl = pictureUrl,
                 picture = picture
             };
             Posts.Add(post);

@@ -16,16 +16,12 @@ namespace Facebook.Unity
     public enum HttpMethod
     {
         GET,
-        POST,
         DELETE
     }
 
     public enum ShareDialogMode
     {
-        AUTOMATIC,
-        NATIVE,
-        WEB,
-        FEED
+        AUTOMATIC
     }
 
     public interface IResult

@@ -6,15 +6,12 @@ namespace GameAnalyticsSDK
 {
     public enum GAErrorSeverity
     {
-        Info,
-        Warning,
         Error
     }
 
     public enum GAResourceFlowType
     {
-        Source,
-        Sink
+        Source
     }
 
     public static class GameAnalytics

@@ -29,7 +29,6 @@ public class GameServer : IDisposable
 
     public class PurchaseRecord
     {
-        public string path;
         /// <summary>The posted fields: AMMOUNT, PLATFORM, RECEIPT, SIGNATURE, USER_GAME_DATA.</summary>
         public Dictionary<string, string> fields;
         public bool validated;
@@ -133,7 +132,7 @@ public class GameServer : IDisposable
                         break;
                     case "purchase/android":
                     case "purchase/ios":
-                        answer = Purchase(path, form, out note);
+                        answer = Purchase(form, out note);
                         break;
                     default:
                         status = 404;
@@ -241,9 +240,9 @@ public class GameServer : IDisposable
         return new JsonObject { ["MESSAGE"] = message }.ToJsonString(jsonOptions);
     }
 
-    string Purchase(string path, Dictionary<string, string> form, out string note)
+    string Purchase(Dictionary<string, string> form, out string note)
     {
-        var record = new PurchaseRecord { path = path, fields = form, validated = validateNext };
+        var record = new PurchaseRecord { fields = form, validated = validateNext };
         validateNext = false;
         Purchases.Enqueue(record);
         note = "purchase " + Field(form, "AMMOUNT", false) + " " + Field(form, "PLATFORM", false) + (record.validated ? " validated" : " denied");

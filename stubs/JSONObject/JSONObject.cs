@@ -6,12 +6,8 @@ public class JSONObject
 {
     public enum Type
     {
-        NULL,
-        STRING,
-        NUMBER,
         OBJECT,
-        ARRAY,
-        BOOL
+        ARRAY
     }
 
     readonly JsonNode node;

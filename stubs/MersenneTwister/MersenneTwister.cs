@@ -10,8 +10,6 @@ namespace NPack
         readonly uint[] mt = new uint[N];
         int mti;
 
-        public MersenneTwister() : this(Environment.TickCount) { }
-
         public MersenneTwister(int seed)
         {
             mt[0] = (uint)seed;

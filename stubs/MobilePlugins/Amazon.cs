@@ -58,21 +58,14 @@ public class AMN_RequestAchievementsResult : AMN_Result
     public List<GC_Achievement> AchievementList = new List<GC_Achievement>();
 }
 
-public class AMN_UpdateAchievementResult : AMN_Result
-{
-    public string AchievementId;
-}
+public class AMN_UpdateAchievementResult : AMN_Result { }
 
 public class AMN_RequestLeaderboardsResult : AMN_Result
 {
     public List<GC_Leaderboard> LeaderboardsList = new List<GC_Leaderboard>();
 }
 
-public class AMN_SubmitLeaderboardResult : AMN_Result
-{
-    public string LeaderboardId;
-    public long Score;
-}
+public class AMN_SubmitLeaderboardResult : AMN_Result { }
 
 public class AMN_BillingResponse
 {
@@ -152,14 +145,14 @@ public class SA_AmazonGameCircleManager : AMN_Singleton<SA_AmazonGameCircleManag
     {
         if (IsInitialized) submittedScores.Add(new KeyValuePair<string, long>(leaderboardId, score));
         Debug.Log("[gamecircle] score " + score + " to " + leaderboardId + (IsInitialized ? "" : ": not signed in"));
-        OnSubmitLeaderboardReceived(new AMN_SubmitLeaderboardResult { isSuccess = IsInitialized, LeaderboardId = leaderboardId, Score = score });
+        OnSubmitLeaderboardReceived(new AMN_SubmitLeaderboardResult { isSuccess = IsInitialized });
     }
 
     public void UpdateAchievementProgress(string achievementId, float progress)
     {
         if (IsInitialized) achievementProgress[achievementId] = progress;
         Debug.Log("[gamecircle] achievement " + achievementId + " at " + progress + (IsInitialized ? "" : ": not signed in"));
-        OnUpdateAchievementReceived(new AMN_UpdateAchievementResult { isSuccess = IsInitialized, AchievementId = achievementId });
+        OnUpdateAchievementReceived(new AMN_UpdateAchievementResult { isSuccess = IsInitialized });
     }
 
     public void ShowLeaderboardsOverlay()

@@ -23,7 +23,6 @@ public class UM_InAppProduct
 public class UM_BillingConnectionResult
 {
     public bool isSuccess;
-    public string message;
 }
 
 public class UM_PurchaseResult
@@ -77,7 +76,7 @@ public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager>
     {
         IsInited = true;
         Debug.Log("[billing] connected");
-        OnBillingConnectFinishedAction(new UM_BillingConnectionResult { isSuccess = true, message = "Billing connected" });
+        OnBillingConnectFinishedAction(new UM_BillingConnectionResult { isSuccess = true });
     }
 
     public void Purchase(string productId)
@@ -99,9 +98,7 @@ public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager>
 
 public enum IOSTransactionErrorCode
 {
-    SKErrorNone,
-    SKErrorUnknown,
-    SKErrorPaymentCancelled
+    SKErrorUnknown
 }
 
 public class IOSStoreKitRestoreResult

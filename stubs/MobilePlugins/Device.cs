@@ -61,8 +61,6 @@ public static class GoogleMobileAd
 
 public class UM_LocalNotification
 {
-    public int id;
-    public string title;
     public string text;
     public int delaySeconds;
 }
@@ -82,7 +80,7 @@ public class UM_NotificationController : SA_Singleton<UM_NotificationController>
     public int ScheduleLocalNotification(string title, string message, int seconds)
     {
         lastId++;
-        scheduled.Add(new UM_LocalNotification { id = lastId, title = title, text = message, delaySeconds = seconds });
+        scheduled.Add(new UM_LocalNotification { text = message, delaySeconds = seconds });
         Debug.Log("[notifications] #" + lastId + " in " + seconds + " s: " + title + " - " + message);
         return lastId;
     }
@@ -103,28 +101,23 @@ public static class UM_ShareUtility
 {
     public static void FacebookShare(string message, Texture2D texture)
     {
-        FB.Post(null, null, message, null, texture);
+        FB.Post(null, message, texture);
     }
 }
 
 public enum AndroidDialogResult
 {
-    YES,
-    NO,
-    CLOSED
+    YES
 }
 
 public class AndroidDialog
 {
     public event Action<AndroidDialogResult> ActionComplete = delegate { };
 
-    public string title;
-    public string message;
-
     /// <summary>Shows the dialog; the user accepts it (YES) at the end of the next frame.</summary>
     public static AndroidDialog Create(string title, string message)
     {
-        var dialog = new AndroidDialog { title = title, message = message };
+        var dialog = new AndroidDialog();
         Debug.Log("[dialog] " + title + ": " + message);
         Later.Run(() =>
         {

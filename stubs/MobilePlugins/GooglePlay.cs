@@ -18,8 +18,7 @@ public enum GPConnectionState
 public enum GP_ConnectionResultCode
 {
     SUCCESS,
-    INVALID_ACCOUNT,
-    SIGN_IN_REQUIRED
+    INVALID_ACCOUNT
 }
 
 public class GooglePlayConnectionResult

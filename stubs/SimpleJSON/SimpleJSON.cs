@@ -32,8 +32,6 @@ namespace SimpleJSON
 
         public int AsInt { get { return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? (int)v : 0; } }
 
-        public float AsFloat { get { return float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : 0f; } }
-
         public JSONArray AsArray { get { return this as JSONArray ?? new JSONArray(); } }
 
         public JSONClass AsObject { get { return this as JSONClass ?? new JSONClass(); } }

@@ -23,24 +23,9 @@ namespace UnityEngine
             return Host.Clone(original);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T copy = Host.Clone(original);
-            Transform t = copy is GameObject go ? go.transform : ((Component)(Object)copy).transform;
-            t.SetParent(parent);
-            t.position = position;
-            t.rotation = rotation;
-            return copy;
-        }
-
         internal Object ShallowCopy()
         {
             return (Object)MemberwiseClone();
-        }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
         }
     }
 
@@ -50,8 +35,6 @@ namespace UnityEngine
         internal bool active = true;
         internal bool inScene;
         public string tag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -137,8 +120,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 
-        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-
         public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
     }
 
@@ -169,11 +150,6 @@ namespace UnityEngine
         {
             Host.StopCoroutines(c => c == routine);
         }
-
-        public void StopAllCoroutines()
-        {
-            Host.StopCoroutines(c => c.owner == this);
-        }
     }
 
     /// <summary>Position and rotation relative to the parent; foreach gives the children.</summary>
@@ -203,8 +179,6 @@ namespace UnityEngine
             get { return parentTransform; }
             set { SetParent(value); }
         }
-
-        public int childCount { get { return children.Count; } }
 
         public Transform GetChild(int index) { return children[index]; }
 

@@ -15,7 +15,6 @@ namespace UnityEngine
         static float scale = 1f;
 
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
 
@@ -103,7 +102,6 @@ namespace UnityEngine
 
         public static void Frame()
         {
-            Time.unscaledDeltaTime = frameTime;
             Time.deltaTime = frameTime * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.frameCount++;

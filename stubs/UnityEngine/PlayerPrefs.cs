@@ -33,8 +33,6 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
         public static int GetInt(string key, int defaultValue = 0)
         {
             return Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number ? v.GetInt32() : defaultValue;
@@ -55,8 +53,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { Values[key] = JsonSerializer.SerializeToElement(value); }
 
         public static void SetString(string key, string value) { Values[key] = JsonSerializer.SerializeToElement(value); }
-
-        public static void DeleteAll() { values = new Dictionary<string, JsonElement>(); }
 
         public static void Save()
         {

@@ -11,13 +11,11 @@ namespace UnityEngine
 
         class LocalUser : ILocalUser
         {
-            public bool authenticated { get; private set; }
             public string userName { get { return Environment.UserName; } }
 
             public void Authenticate(Action<bool> callback)
             {
-                authenticated = true;
-                callback(authenticated);
+                callback(true);
             }
         }
     }
@@ -27,7 +25,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface ILocalUser
     {
-        bool authenticated { get; }
         string userName { get; }
         void Authenticate(Action<bool> callback);
     }

@@ -36,8 +36,6 @@ namespace UnityEngine
             task = Fetch(form);
         }
 
-        public bool isDone { get { return task.IsCompleted; } }
-
         /// <summary>A texture of the bytes, or null when the request failed.</summary>
         public Texture2D texture
         {

@@ -157,15 +157,23 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void Amazons_paid_purchase_is_consumed_at_once_and_an_iphone_restore_fails()
+    public void Amazons_paid_purchases_are_consumed_at_once_and_counted_once_and_an_iphone_restore_fails()
     {
         StubAccounts.facebook.appLink = null;
+        PlayerPrefs.SetInt("missionID0", 5);
         Launch("amazon");
+        Get<SocialMission>("BundleMission").requiredShares = 3;
         SA_AmazonBillingManager.PayNextPurchase();
         Do("GoogleManager.Purchase 0999coinbundle");
         Assert.Equal(15000, SaveManager.coinAmmount);
         Assert.Contains("business USD 999 Coin_Bundle BundlePurchase 0999coinbundle", GameAnalytics.Events);
         Assert.Empty(server.Purchases);
+        Assert.Equal("1/3", Get<SocialMission>("BundleMission").MissionStatus());
+
+        Do("LevelManager.QuitToMain");
+        SA_AmazonBillingManager.PayNextPurchase();
+        Do("GoogleManager.Purchase 0999coinbundle");
+        Assert.Equal("2/3", Get<SocialMission>("BundleMission").MissionStatus());
 
         Relaunch("iphone");
         Do("GoogleManager.RestorePurchase");
