@@ -145,21 +145,21 @@ public class FacebookManager : MonoBehaviour
                     {
                         var FBAppRequest = new FacebookAppRequest();
                         Util.Log("Facebook AppRequest:");
-                        FBAppRequest.ApplicationDictionary = dictionary["application"] as Dictionary<string, object>;
+                        FBAppRequest.ApplicationDictionary = dictionary.GetValueOrDefault("application") as Dictionary<string, object>;
 
-                        FBAppRequest.CreatedTime = dictionary["created_time"] as string;
+                        FBAppRequest.CreatedTime = dictionary.GetValueOrDefault("created_time") as string;
 
-                        FBAppRequest.Data = dictionary["data"] as string;
+                        FBAppRequest.Data = dictionary.GetValueOrDefault("data") as string;
                         Util.Log("Data: " + FBAppRequest.Data);
 
-                        FBAppRequest.Message = dictionary["message"] as string;
+                        FBAppRequest.Message = dictionary.GetValueOrDefault("message") as string;
                         Util.Log("Message: " + FBAppRequest.Message);
 
-                        FBAppRequest.ID = dictionary["id"] as string;
+                        FBAppRequest.ID = dictionary.GetValueOrDefault("id") as string;
                         Util.Log("ID: " + FBAppRequest.ID);
 
-                        FBAppRequest.FromDictionary = dictionary["from"] as Dictionary<string, object>;
-                        FBAppRequest.ToDictionary = dictionary["to"] as Dictionary<string, object>;
+                        FBAppRequest.FromDictionary = dictionary.GetValueOrDefault("from") as Dictionary<string, object>;
+                        FBAppRequest.ToDictionary = dictionary.GetValueOrDefault("to") as Dictionary<string, object>;
                         Util.Log("Storing Request Localy...");
                         facebookAppRequests.Add(FBAppRequest);
                     }
@@ -251,6 +251,9 @@ public class FacebookManager : MonoBehaviour
     void GetDetails(bool obj, string fromSection)
     {
         Util.Log("Facebook Get Details: "+obj);
+
+        // One-shot: SetProps subscribes again for each sign-in.
+        ConnectionAvailabillity.ConnectionResult -= GetDetails;
         
         if (!obj) { LoginFinished(); return; }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -67,15 +68,14 @@ public class JSONLevelCreator : MonoBehaviour
                 {
                     Dictionary<string, string> properties = new Dictionary<string, string>();
 
-                    // float.ToString uses the current culture, and LevelFactory parses with
-                    // float.Parse in the runtime culture; the two must share a decimal separator
-                    // or values misread or fail to parse.
-                    properties.Add("x", node.localPosition.x.ToString());
-                    properties.Add("y", node.localPosition.y.ToString());
+                    // Written in the invariant culture, which LevelFactory parses with, so the
+                    // file reads the same on every device.
+                    properties.Add("x", node.localPosition.x.ToString(CultureInfo.InvariantCulture));
+                    properties.Add("y", node.localPosition.y.ToString(CultureInfo.InvariantCulture));
                     // Only local Y and Z rotation are kept; X rotation and scale are dropped, and
                     // LevelFactory restores X rotation as 0.
-                    properties.Add("rotY", node.localEulerAngles.y.ToString());
-                    properties.Add("rotZ", node.localEulerAngles.z.ToString());
+                    properties.Add("rotY", node.localEulerAngles.y.ToString(CultureInfo.InvariantCulture));
+                    properties.Add("rotZ", node.localEulerAngles.z.ToString(CultureInfo.InvariantCulture));
                     // Nodes whose tag matches no case are silently skipped. A new obstacle type
                     // needs a case here, a key in LevelFactory.PopulateGroupsDictionary and a slot
                     // in GetOBject.

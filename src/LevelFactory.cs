@@ -5,6 +5,7 @@ using PathologicalGames;
 using SimpleJSON;
 using System.Linq;
 using System;
+using System.Globalization;
 
 
 /// <summary>
@@ -183,8 +184,8 @@ public class LevelFactory : MonoBehaviour
             // set to 0.
             List<Vector3> d = new List<Vector3>
             {
-                new Vector3(float.Parse(e["x"].Value), float.Parse(e["y"].Value), 0),
-                new Vector3(0, float.Parse(e["rotY"].Value), float.Parse(e["rotZ"].Value))
+                new Vector3(float.Parse(e["x"].Value, CultureInfo.InvariantCulture), float.Parse(e["y"].Value, CultureInfo.InvariantCulture), 0),
+                new Vector3(0, float.Parse(e["rotY"].Value, CultureInfo.InvariantCulture), float.Parse(e["rotZ"].Value, CultureInfo.InvariantCulture))
             };
 
             l.Add(d);

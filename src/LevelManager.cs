@@ -40,6 +40,8 @@ public class LevelManager : MonoBehaviour
 
     private IEnumerator timeOutEnumerator;
 
+    private IEnumerator magnetTutorialEnumerator;
+
 	private Dictionary<string, object> userDataDictionary = new Dictionary<string, object> ();
 
 	void Awake () 
@@ -861,6 +863,8 @@ public class LevelManager : MonoBehaviour
                 case "PLAYER_ID":
 					try
 					{
+						// A missing id keeps the local one, as a missing number does.
+						if (string.IsNullOrEmpty(gameDataParsed["PLAYER_ID"].Value)) throw new FormatException();
 						SaveManager.UID = gameDataParsed["PLAYER_ID"].Value;
 					}
 					catch(Exception)
@@ -919,9 +923,10 @@ public class LevelManager : MonoBehaviour
             }
             catch(Exception)
             {
-                // A malformed entry stops this coroutine and ParseGameData, so the saves below and
-                // in ParseGameData are not reached.
-                throw;
+                // A missing or malformed entry keeps the slot's local mission and is reported, as
+                // the other fields are.
+                missionManager.SetMissionDataString(SaveManager.missionID[i].ToString());
+                Bugsnag.Notify(new Exception("MISS_DATA_STR"));
             }
 
             // Mission progress.
@@ -934,7 +939,7 @@ public class LevelManager : MonoBehaviour
             }
             catch(Exception)
             {
-                throw;
+                Bugsnag.Notify(new Exception("MISS_DATA_STR"));
             }
         }
 
@@ -1142,7 +1147,7 @@ public class LevelManager : MonoBehaviour
     
     public void PauseLevel()
     {
-        StopCoroutine(MagnetTutorial());
+        if (magnetTutorialEnumerator != null) StopCoroutine(magnetTutorialEnumerator);
 
         AudioManager.Instance.PlaySonar();
 
@@ -1173,7 +1178,7 @@ public class LevelManager : MonoBehaviour
         // SaveManager.magnetTutorial becomes 1.
         if( SaveManager.magnet != 0 && SaveManager.magnetTutorial != 1 ) 
         {
-            StartCoroutine(MagnetTutorial());
+            StartCoroutine(magnetTutorialEnumerator = MagnetTutorial());
         }
     }
 
@@ -1280,7 +1285,7 @@ public class LevelManager : MonoBehaviour
     private void StartMagnetTutorial()
     {
         playerManager.CallbackAction -= StartMagnetTutorial;
-        StartCoroutine(MagnetTutorial());
+        StartCoroutine(magnetTutorialEnumerator = MagnetTutorial());
     }
 
     private void StartTutorial()
@@ -1302,6 +1307,9 @@ public class LevelManager : MonoBehaviour
     
     private void EndTutorialControls()
     {
+        // One-shot, so later tutorials only resume the level.
+        tutorialManager.CallbackAction -= EndTutorialControls;
+
         // Restores the UI hidden by Tutorial before the level starts moving again.
         guiManager.ShowMainUI();
         ResumeLevel();

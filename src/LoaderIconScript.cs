@@ -30,11 +30,12 @@ public class LoaderIconScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Putting the rotation back on disable means the icon always starts upright the next time it
-    /// appears.
+    /// Killing the spin and putting the rotation back on disable means the icon always starts
+    /// upright the next time it appears, with one spin.
     /// </summary>
     void OnDisable ()
     {
+        transform.DOKill();
         Init();
     }
 }

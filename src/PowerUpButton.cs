@@ -203,8 +203,8 @@ public class PowerUpButton : MonoBehaviour
 		UpdateAmmount();
 
 		// Enables the button only when no cooldown is running, so one in progress is not cut
-		// short.
-		if (isOnCooldown == false)
+		// short, and only when a charge is left.
+		if (isOnCooldown == false && hasPowerUp == true)
 			{
 				this.gameObject.GetComponent<Button>().interactable = true;
 				this.CdTimerImage.fillAmount = 0f;

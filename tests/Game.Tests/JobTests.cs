@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using DG.Tweening;
@@ -81,21 +82,25 @@ public class JobTests : GameTest
         string project = Directory.CreateTempSubdirectory().FullName;
         Directory.CreateDirectory(Path.Combine(project, "Assets", "Resources"));
         string working = Environment.CurrentDirectory;
+        CultureInfo culture = CultureInfo.CurrentCulture;
         Environment.CurrentDirectory = project;
         try
         {
             Scene.Build();
             Host.Load(false);
+            Get<JSONLevelCreator>("JSONLevelCreator").Container.GetChild(0).GetChild(0).GetChild(0).localPosition = new Vector3(0, 2.5f, 0);
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Do("JSONLevelCreator.Do");
         }
         finally
         {
             Environment.CurrentDirectory = working;
+            CultureInfo.CurrentCulture = culture;
         }
 
         JSONNode level = JSON.Parse(File.ReadAllText(Path.Combine(project, "Assets", "Resources", "Level.json")));
         Assert.Equal("0", level["elements"][0]["bench"].Value);
-        Assert.Equal("2", level["elements"][0]["groups"][0]["Mine"][0]["y"].Value);
+        Assert.Equal("2.5", level["elements"][0]["groups"][0]["Mine"][0]["y"].Value);
         Assert.Equal(2, level["elements"][0]["groups"][0]["Coin"].Count);
         Assert.Equal("90", level["elements"][1]["groups"][0]["Laser"][0]["rotZ"].Value);
     }
@@ -341,7 +346,7 @@ public class JobTests : GameTest
         Do("wait 0.5");
         Transform icon = Get<Transform>("LoaderIcon");
         Assert.InRange(icon.localEulerAngles.z, -359f, -1f);
-        Do("GUIManager.DisableLoader");
+        Do("GUIManager.DisableLoader", "wait 0.5");
         Assert.Equal(0f, icon.localEulerAngles.z);
         Assert.Equal(-10, Get<Renderer>("Background").sortingOrder);
         Assert.Equal(5, Get<Renderer>("Bubbles").sortingOrder);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using GameAnalyticsSDK;
@@ -111,13 +112,16 @@ public class RuleTests : GameTest
     [Fact]
     public void A_missing_or_non_numeric_field_keeps_its_value_while_the_others_load()
     {
+        PlayerPrefs.SetString("UID", "1005");
         PlayerPrefs.SetInt("bestDistance", 55);
         PlayerPrefs.SetInt("totalDistance", 70);
-        ServerHolds("FACEBOOK", StubAccounts.facebook.userId,
-            "{\"PLAYER_ID\":\"1001\",\"DISTANCE\":\"far\",\"COINS_AMMOUNT\":\"321\",\"MISS_DATA_STR\":\"[[0,1],[1,0],[2,0]]\"}");
+        string data = "{\"DISTANCE\":\"far\",\"COINS_AMMOUNT\":\"321\",\"MISS_DATA_STR\":\"[[0,1],[1,0],[2,0]]\"}";
+        ServerHolds("FACEBOOK", StubAccounts.facebook.userId, data);
+        server.Players["1001"].data = data;
         Launch();
         Do("FacebookManager.FBLogin", "wait 2");
 
+        Assert.Equal("1005", Saved("UID"));
         Assert.Equal("55", Saved("bestDistance"));
         Assert.Equal("70", Saved("totalDistance"));
         Assert.Equal("321", Saved("coinAmmount"));
@@ -127,17 +131,16 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void A_malformed_mission_entry_stops_the_restore_before_anything_is_saved()
+    public void A_missing_mission_entry_keeps_the_slots_mission_and_the_sign_in_still_ends()
     {
-        exceptionsExpected = true;
-        ServerHolds("FACEBOOK", StubAccounts.facebook.userId, "{\"PLAYER_ID\":\"1001\",\"COINS_AMMOUNT\":\"321\",\"MISS_DATA_STR\":\"[[4,1]]\"}");
-        Launch();
-        Do("FacebookManager.FBLogin", "wait 2");
+        ServerHolds("GOOGLE", StubAccounts.google.playerId, "{\"COINS_AMMOUNT\":\"321\",\"MISS_DATA_STR\":\"[[4,1]]\"}");
+        Launch("android");
 
-        Assert.Equal(321, SaveManager.coinAmmount);
-        Assert.Equal(0, PlayerPrefs.GetInt("coinAmmount"));
-        Assert.Equal("", PlayerPrefs.GetString("missionDataString"));
-        Assert.Contains("EXCEPTION", output.ToString());
+        Assert.False(Shown("LoaderPanel"));
+        Assert.Equal("321", Saved("coinAmmount"));
+        Assert.Equal("412", Saved("missionDataString"));
+        Assert.Equal("1", Saved("missionData0"));
+        Assert.Contains(Bugsnag.Notified, e => e.Message == "MISS_DATA_STR");
     }
 
     [Fact]
@@ -205,18 +208,29 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void Level_groups_keep_only_the_known_obstacle_keys_they_have()
+    public void Level_groups_keep_only_the_known_obstacle_keys_they_have_read_in_any_locale()
     {
         Scene.Build();
         var factory = Get<LevelFactory>("LevelFactory");
         LevelFactory.benchmarkDictionary = new Dictionary<string, List<List<System.Collections.IDictionary>>>();
-        typeof(LevelFactory).GetMethod("ParseData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(factory, new object[]
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
         {
-            "{\"elements\":[{\"bench\":\"50\",\"groups\":[{\"Whale\":[{\"x\":\"1\",\"y\":\"1\",\"rotY\":\"0\",\"rotZ\":\"0\"}],\"Rock\":[{\"x\":\"1\",\"y\":\"2\",\"rotY\":\"0\",\"rotZ\":\"45\"}]},{}]}]}"
-        });
+            typeof(LevelFactory).GetMethod("ParseData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(factory, new object[]
+            {
+                "{\"elements\":[{\"bench\":\"50\",\"groups\":[{\"Whale\":[{\"x\":\"1\",\"y\":\"1\",\"rotY\":\"0\",\"rotZ\":\"0\"}],\"Rock\":[{\"x\":\"1.5\",\"y\":\"2\",\"rotY\":\"0\",\"rotZ\":\"45\"}]},{}]}]}"
+            });
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
 
         List<List<System.Collections.IDictionary>> groups = LevelFactory.benchmarkDictionary["50"];
-        Assert.Equal("Rock", Assert.Single(groups[0]).Keys.Cast<string>().Single());
+        System.Collections.IDictionary group = Assert.Single(groups[0]);
+        Assert.Equal("Rock", group.Keys.Cast<string>().Single());
+        Assert.Equal(new Vector3(1.5f, 2, 0), ((List<Vector3>)((System.Collections.IList)group["Rock"])[0])[0]);
         Assert.Empty(groups[1]);
         Assert.Equal(50, factory.moneyMaker.benchmarks.Single());
     }
@@ -229,7 +243,7 @@ public class RuleTests : GameTest
         Do("GUIManager.ShowMainUI", "wait 0.1", "SpeedButton.reset", "ShieldButton.reset", "wait 2", "SpeedButton.CheckCooldown");
         Assert.False(Get<Button>("SpeedButton").interactable);
 
-        Do("wait 9");
+        Do("wait 9", "ShieldButton.CheckCooldown");
         Assert.False(Get<Button>("ShieldButton").interactable);
         Assert.Equal(1f, Get<PowerUpButton>("ShieldButton").CdTimerImage.fillAmount);
     }
