@@ -248,14 +248,14 @@ public class FacebookManager : MonoBehaviour
     }
 
     // Get the facebook details, Get user name, profile picture and pending invites
-    void GetDetails(bool obj, string fromSection)
+    void GetDetails(bool reachable, string fromSection)
     {
-        Util.Log("Facebook Get Details: "+obj);
+        Util.Log("Facebook Get Details: "+reachable);
 
         // One-shot: SetProps subscribes again for each sign-in.
         ConnectionAvailabillity.ConnectionResult -= GetDetails;
         
-        if (!obj) { LoginFinished(); return; }
+        if (!reachable) { LoginFinished(); return; }
 
         GetAvatarPicture();
         GetProfileDetails();

@@ -539,15 +539,15 @@ public class GoogleManager : MonoBehaviour
         ISN_Singleton<IOSInAppPurchaseManager>.Instance.RestorePurchases();
     }
 
-    void IOSInAppPurchaseManager_OnRestoreComplete (IOSStoreKitRestoreResult obj)
+    void IOSInAppPurchaseManager_OnRestoreComplete (IOSStoreKitRestoreResult result)
     {
-        Util.Log("IOSInAppPurchaseManager_OnRestoreComplete - " + obj.ToString());
-        if(obj.IsSucceeded) {
+        Util.Log("IOSInAppPurchaseManager_OnRestoreComplete - " + result.ToString());
+        if(result.IsSucceeded) {
             Util.Log("Restore succeeded!");
         }
 
-        if(obj.IsFailed) {
-            Util.Log("Restore failed! with code - " + obj.TransactionErrorCode);
+        if(result.IsFailed) {
+            Util.Log("Restore failed! with code - " + result.TransactionErrorCode);
         }
     }
     #endregion

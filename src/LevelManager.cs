@@ -146,7 +146,7 @@ public class LevelManager : MonoBehaviour
     /// <summary>
     /// Turns the purchase reply into a single validated flag.
     /// </summary>
-    private void ParsePurchaseResponse(WWW obj)
+    private void ParsePurchaseResponse(WWW www)
     {
         guiManager.SetLoaderText(DataValues.LoaderTextsPurchase[1]);
 
@@ -154,7 +154,7 @@ public class LevelManager : MonoBehaviour
 
         Data.ParsePurchaseResponseAction -= ParsePurchaseResponse;
 
-        var userGameDataParsed = JSON.Parse(obj.text);
+        var userGameDataParsed = JSON.Parse(www.text);
 
         Util.Log("Json parsed: " + userGameDataParsed.ToString());
 
@@ -170,15 +170,15 @@ public class LevelManager : MonoBehaviour
     /// <summary>
     /// Only a validated purchase is consumed. A denied one just shows text 3 and closes the loader.
     /// </summary>
-    private void PurchaseResp(bool b)
+    private void PurchaseResp(bool validated)
     {
         Util.Log("Purchase Response Started... ");
 
         Data.PurchaseResponseAction -= PurchaseResp;
 
-        StartCoroutine(LoaderTimeout(b));
+        StartCoroutine(LoaderTimeout(validated));
 
-        if (b)
+        if (validated)
         {
             Util.Log("Purchase Response Successful!");
             GManager.ConsumeProduct(AnalyticsEvents.ProductPurchased);
@@ -193,9 +193,9 @@ public class LevelManager : MonoBehaviour
     /// <summary>
     /// Shows the result text for one second before closing the loader.
     /// </summary>
-    private IEnumerator LoaderTimeout(bool b)
+    private IEnumerator LoaderTimeout(bool validated)
     {
-        guiManager.SetLoaderText(b ? DataValues.LoaderTextsPurchase[2] : DataValues.LoaderTextsPurchase[3]);
+        guiManager.SetLoaderText(validated ? DataValues.LoaderTextsPurchase[2] : DataValues.LoaderTextsPurchase[3]);
 
         yield return new WaitForSeconds(1f);
 
@@ -255,22 +255,22 @@ public class LevelManager : MonoBehaviour
     /// <summary>
     /// Unsubscribes itself, so only the first Google request is sent.
     /// </summary>
-    private void RequestUIDAndSetDataGPlay(object obj, Action callback)
+    private void RequestUIDAndSetDataGPlay(object credentials, Action callback)
     {
         Util.Log("RequestUIDAndSetData FROM GOOGLE");
 
         GManager.RequestUIDAndSetData -= RequestUIDAndSetDataGPlay;
 
-        RequestUIDAndSetData(obj, callback, DataValues.GOOGLE_SECTION);
+        RequestUIDAndSetData(credentials, callback, DataValues.GOOGLE_SECTION);
     }
 
-    private void RequestUIDAndSetDataFB(object obj, Action callback)
+    private void RequestUIDAndSetDataFB(object credentials, Action callback)
     {
         Util.Log("RequestUIDAndSetData FROM FACEBOOK");
 
         FBManager.RequestUIDAndSetData -= RequestUIDAndSetDataFB;
 
-        RequestUIDAndSetData(obj, callback, DataValues.FACEBOOK_SECTION);
+        RequestUIDAndSetData(credentials, callback, DataValues.FACEBOOK_SECTION);
     }
 
     /// <summary>
@@ -387,11 +387,11 @@ public class LevelManager : MonoBehaviour
     /// One-shot. Every branch ends in Init, directly or through DataResponse once a sync has
     /// finished.
     /// </summary>
-    private void ConnectionResult(bool obj, string fromSection)
+    private void ConnectionResult(bool reachable, string fromSection)
     {
         ConnectionAvailabillity.ConnectionResult -= ConnectionResult;
 
-        if (obj)
+        if (reachable)
         {
             Util.Log("Connection with Server Successful!");
 
