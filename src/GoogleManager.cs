@@ -602,12 +602,12 @@ public class GoogleManager : MonoBehaviour
 
     void ActionAvailableDeviceAccountsLoaded(List<string> accounts)
     {
-        string _tokens = "Device contains following google accounts:" + "\n";
-        foreach (string token in SA_Singleton<GooglePlayManager>.Instance.deviceGoogleAccountList)
+        string _accountsText = "Device contains following google accounts:" + "\n";
+        foreach (string account in SA_Singleton<GooglePlayManager>.Instance.deviceGoogleAccountList)
         {
-            _tokens += token + "\n";
+            _accountsText += account + "\n";
         }
-        AndroidDialog.Create("Google accounts", _tokens).ActionComplete += SighDialogComplete;
+        AndroidDialog.Create("Google accounts", _accountsText).ActionComplete += SighDialogComplete;
     }
 
     void SighDialogComplete(AndroidDialogResult res)

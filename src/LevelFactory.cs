@@ -31,8 +31,8 @@ public class LevelFactory : MonoBehaviour
     void Start ()
     {
         benchmarkDictionary = new Dictionary<string, List<List<IDictionary>>>();
-        TextAsset www = (TextAsset)Resources.Load("Level", typeof(TextAsset));
-        ParseData(((TextAsset)www).text);
+        TextAsset levelAsset = (TextAsset)Resources.Load("Level", typeof(TextAsset));
+        ParseData(((TextAsset)levelAsset).text);
         // The subscription is made only after parsing, so every benchmark is loaded before the
         // first spawn request arrives.
         moneyMaker.AddGroupAction += CreateContainer;
@@ -40,9 +40,9 @@ public class LevelFactory : MonoBehaviour
 
 
 
-    void ParseData(string www)
+    void ParseData(string json)
     {
-        var jsonNode = JSON.Parse(www);
+        var jsonNode = JSON.Parse(json);
         var elementsArray = jsonNode["elements"].AsArray;
         Util.Log("Parsing Level Json:");
         foreach (var element in elementsArray)

@@ -234,7 +234,7 @@ public class LevelManager : MonoBehaviour
                     break;
 
                 default:
-                    FBManager.LoginFinished += CoroutineMethod; 
+                    FBManager.LoginFinished += StartLoaderCoroutine; 
                     break;
             }
 
@@ -247,7 +247,7 @@ public class LevelManager : MonoBehaviour
         }
     }
 
-    private void CoroutineMethod()
+    private void StartLoaderCoroutine()
     {
         StartCoroutine(LoaderCoroutine());
     }
@@ -912,14 +912,14 @@ public class LevelManager : MonoBehaviour
         for (int i = 0; i < SaveManager.missionData.Length; i++)
         {
             // Mission ID.
-            var status = string.Empty;
+            var missionId = string.Empty;
 
             try
             {
-                status = (string) missionDataParsed[i][0];
-                SaveManager.missionID[i] = int.Parse(status);
+                missionId = (string) missionDataParsed[i][0];
+                SaveManager.missionID[i] = int.Parse(missionId);
 
-                missionManager.SetMissionDataString(status);
+                missionManager.SetMissionDataString(missionId);
             }
             catch(Exception)
             {
