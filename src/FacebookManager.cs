@@ -647,7 +647,7 @@ public class FacebookManager : MonoBehaviour
 
         var filters = new List<object>() { "app_non_users" };
 
-		var invites = SaveManager.FBInvitesList as IEnumerable<string>;
+		var invites = SaveManager.FBInvitesList;
 
 		int? maxRecipients = null;
 

@@ -32,7 +32,7 @@ public class LevelFactory : MonoBehaviour
     {
         benchmarkDictionary = new Dictionary<string, List<List<IDictionary>>>();
         TextAsset levelAsset = (TextAsset)Resources.Load("Level", typeof(TextAsset));
-        ParseData(((TextAsset)levelAsset).text);
+        ParseData(levelAsset.text);
         // The subscription is made only after parsing, so every benchmark is loaded before the
         // first spawn request arrives.
         moneyMaker.AddGroupAction += CreateContainer;

@@ -916,7 +916,7 @@ public class LevelManager : MonoBehaviour
 
             try
             {
-                missionId = (string) missionDataParsed[i][0];
+                missionId = missionDataParsed[i][0];
                 SaveManager.missionID[i] = int.Parse(missionId);
 
                 missionManager.SetMissionDataString(missionId);
@@ -934,7 +934,7 @@ public class LevelManager : MonoBehaviour
 
             try
             {
-                progress = (string)missionDataParsed[i][1];
+                progress = missionDataParsed[i][1];
                 SaveManager.missionData[i] = int.Parse(progress);
             }
             catch(Exception)

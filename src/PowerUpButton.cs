@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System;
 using TMPro;
 using DG.Tweening;
 
@@ -89,7 +88,7 @@ public class PowerUpButton : MonoBehaviour
 	public void StopGlow()
 	{
 		// Unsubscribes itself, so each subscription stops the glow once.
-		PowerupManager.PowerupDeactivate -= new Action(StopGlow);
+		PowerupManager.PowerupDeactivate -= StopGlow;
 		this.glow.color = new Color(glow.color.r, glow.color.g, glow.color.b, 0f);
 		// Killing the tweens breaks the ToAlphaOne/ToAlphaZero chain, which would otherwise repeat
 		// forever.

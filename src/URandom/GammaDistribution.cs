@@ -25,11 +25,11 @@ namespace URandom {
             // For small orders, a sum of ia exponential deviates is used, computed as -ln of the
             // product of ia uniforms.
             if (ia < 6) {
-                x = (float)1;
+                x = 1.0f;
                 for (j = 1; j <= ia; j++) {
                     x *= _rand.NextSingle(true);
                 }
-                x = (float)(-Math.Log((double)x));
+                x = (float)(-Math.Log(x));
             } else {
                 // For larger orders, a rejection method is used. The point (e, f) is kept inside
                 // the unit half-disc, so s = f/e is the tangent of a uniform angle.
