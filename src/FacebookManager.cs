@@ -554,8 +554,7 @@ public class FacebookManager : MonoBehaviour
         credentialsDict.Add("DEVICE_MODEL", SystemInfo.deviceModel);
         credentialsDict.Add("OS_VER", SystemInfo.operatingSystem);
 
-        var serializedParams = OneSignalPush.MiniJSON.Json.Serialize(credentialsDict);
-        return serializedParams;
+        return OneSignalPush.MiniJSON.Json.Serialize(credentialsDict);
 		
 	}
     #endregion

@@ -121,7 +121,7 @@ public class GoogleManager : MonoBehaviour
     public void InitLocalPushNotifications()
     {
         CancelLocalNotifications();
-        int nextWorldPush = SA_Singleton<UM_NotificationController>.Instance.ScheduleLocalNotification("Submersia",GUIManager.GetRandomTextFromList(DataValues.LocalNotificationTexts), LocalPushNotificationTimeInSeconds);
+        SA_Singleton<UM_NotificationController>.Instance.ScheduleLocalNotification("Submersia",GUIManager.GetRandomTextFromList(DataValues.LocalNotificationTexts), LocalPushNotificationTimeInSeconds);
 
     }
 
@@ -757,9 +757,7 @@ public class GoogleManager : MonoBehaviour
             { "OS_VER",   SystemInfo.operatingSystem}
         };
 
-        string jsonString = Json.Serialize(JSONData);
-
-        return jsonString;
+        return Json.Serialize(JSONData);
     }
     #endregion
 
@@ -832,7 +830,6 @@ public class GoogleManager : MonoBehaviour
     private void BusinessEvent(AMN_PurchaseResponse result)
     {
         int coins = 0;
-        AmazonProductTemplate template = null;
         switch (result.Sku)
         {
             case "0099coinbundle":

@@ -49,15 +49,13 @@ public class LevelFactory : MonoBehaviour
         {
             var elementNode = JSONNode.Parse(element.ToString());
       
-            List<List<IDictionary>> g = new List<List<IDictionary>>();
-            g = PopulateGroupsDictionary(elementNode["groups"]);
+            List<List<IDictionary>> g = PopulateGroupsDictionary(elementNode["groups"]);
             // Add throws on a duplicate bench name, so every benchmark child in the editor must
             // have a different name.
             benchmarkDictionary.Add(elementNode["bench"], g);
-            int o = elementNode["bench"].AsInt;
             // benchmarks is appended in file order, and SpawnContainer indexes it with
             // _benchmarkIndex, so the index runs through file order.
-            moneyMaker.benchmarks.Add(o);
+            moneyMaker.benchmarks.Add(elementNode["bench"].AsInt);
 
             
         }

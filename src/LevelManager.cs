@@ -320,9 +320,7 @@ public class LevelManager : MonoBehaviour
         // twice.
         userDataDictionary.Add("MISS_DATA_STR", missionData.ToString());
 
-        var userGameData = OneSignalPush.MiniJSON.Json.Serialize(userDataDictionary);
-
-        return userGameData;
+        return OneSignalPush.MiniJSON.Json.Serialize(userDataDictionary);
     }
 
     /// <summary>
@@ -347,9 +345,7 @@ public class LevelManager : MonoBehaviour
             missionDataList.Add(mission);
         }
 
-        var missionData = OneSignalPush.MiniJSON.Json.Serialize(missionDataList);
-
-        return missionData;
+        return OneSignalPush.MiniJSON.Json.Serialize(missionDataList);
     }
 
     /// <summary>

@@ -50,9 +50,7 @@ public class PowerUpButton : MonoBehaviour
 		{
 			// Subtracting deltaTime / cdTime each frame empties the fill in cdTime seconds, e.g.
 			// 0.1 per second for a 10 s cooldown.
-			float newTime = Time.deltaTime / cdTime;
-			
-			CdTimerImage.fillAmount -= newTime;
+			CdTimerImage.fillAmount -= Time.deltaTime / cdTime;
 			
 			// Clamps at zero, then turns the button back on once the cooldown has run out.
 			if (CdTimerImage.fillAmount <= 0)
