@@ -49,10 +49,10 @@ public class LevelFactory : MonoBehaviour
         {
             var elementNode = JSONNode.Parse(element.ToString());
       
-            List<List<IDictionary>> g = PopulateGroupsDictionary(elementNode["groups"]);
+            List<List<IDictionary>> groups = PopulateGroupsDictionary(elementNode["groups"]);
             // Add throws on a duplicate bench name, so every benchmark child in the editor must
             // have a different name.
-            benchmarkDictionary.Add(elementNode["bench"], g);
+            benchmarkDictionary.Add(elementNode["bench"], groups);
             // benchmarks is appended in file order, and SpawnContainer indexes it with
             // _benchmarkIndex, so the index runs through file order.
             moneyMaker.benchmarks.Add(elementNode["bench"].AsInt);
@@ -172,30 +172,30 @@ public class LevelFactory : MonoBehaviour
     {
         Dictionary<string, IList> dict = new Dictionary<string, IList>();
 
-        List<IList> l = new List<IList>();
+        List<IList> pairs = new List<IList>();
         for (int i = 0; i < element.Count; i++)
         {
-            var eElement = JSONNode.Parse(element[i].ToString());
-            JSONClass e = eElement.AsObject;
+            var entryNode = JSONNode.Parse(element[i].ToString());
+            JSONClass entry = entryNode.AsObject;
 
             // Entry 0 is the local position with z set to 0; entry 1 is the Euler rotation with x
             // set to 0.
-            List<Vector3> d = new List<Vector3>
+            List<Vector3> pair = new List<Vector3>
             {
-                new Vector3(float.Parse(e["x"].Value, CultureInfo.InvariantCulture), float.Parse(e["y"].Value, CultureInfo.InvariantCulture), 0),
-                new Vector3(0, float.Parse(e["rotY"].Value, CultureInfo.InvariantCulture), float.Parse(e["rotZ"].Value, CultureInfo.InvariantCulture))
+                new Vector3(float.Parse(entry["x"].Value, CultureInfo.InvariantCulture), float.Parse(entry["y"].Value, CultureInfo.InvariantCulture), 0),
+                new Vector3(0, float.Parse(entry["rotY"].Value, CultureInfo.InvariantCulture), float.Parse(entry["rotZ"].Value, CultureInfo.InvariantCulture))
             };
 
-            l.Add(d);
+            pairs.Add(pair);
         }
 
-        if (l.Count >= 1)
+        if (pairs.Count >= 1)
         {
-            dict.Add(key, l);
+            dict.Add(key, pairs);
         }
         else
         {
-            l = null;
+            pairs = null;
         }
         return dict;
     }
