@@ -178,8 +178,8 @@ public class LevelFactory : MonoBehaviour
             var entryNode = JSONNode.Parse(element[i].ToString());
             JSONClass entry = entryNode.AsObject;
 
-            // Entry 0 is the local position with z set to 0; entry 1 is the Euler rotation with x
-            // set to 0.
+            // The pair's first vector is the local position with z set to 0; its second is the Euler
+            // rotation with x set to 0.
             List<Vector3> pair = new List<Vector3>
             {
                 new Vector3(float.Parse(entry["x"].Value, CultureInfo.InvariantCulture), float.Parse(entry["y"].Value, CultureInfo.InvariantCulture), 0),
